@@ -569,7 +569,7 @@ namespace BaseDemo
             comboBox_devList.Items.Clear();
 
             // One call covers every transport type.
-            UInt32 nErrorNum = SciCam.DiscoveryDevices(ref m_stDevList, (uint)SciCam.SciCamTLType.SCI_TL_TYPE_ALL);
+            UInt32 nErrorNum = SciCam.DiscoveryDevices(ref m_stDevList, (uint)SciCam.SciCamTLType.SciCam_TLType_All);
             // On failure, or when no device is found, the combo stays empty and m_bDeviceReady
             // stays false, which keeps Open disabled.
             if (0 != nErrorNum)
@@ -594,7 +594,7 @@ namespace BaseDemo
             {
                 stDevInfo = m_stDevList.pDevInfo[i];
                 SciCam.SciCamTLType TLType = stDevInfo.tlType;
-                if (TLType == SciCam.SciCamTLType.SCI_TL_TYPE_GIGE)
+                if (TLType == SciCam.SciCamTLType.SciCam_TLType_Gige)
                 {
                     stGEinfo = (SciCam.SCI_DEVICE_GIGE_INFO)SciCam.ByteToStruct(stDevInfo.info.gigeInfo, typeof(SciCam.SCI_DEVICE_GIGE_INFO));
                     string strModelName = stGEinfo.modelName;
@@ -604,7 +604,7 @@ namespace BaseDemo
                     //insert into comboBox
                     comboBox_devList.Items.Add(str);
                 }
-                else if (TLType == SciCam.SciCamTLType.SCI_TL_TYPE_USB)
+                else if (TLType == SciCam.SciCamTLType.SciCam_TLType_Usb3)
                 {
                     stU3info = (SciCam.SCI_DEVICE_USB3_INFO)SciCam.ByteToStruct(stDevInfo.info.usb3Info, typeof(SciCam.SCI_DEVICE_USB3_INFO));
                     string strModelName = stU3info.modelName;
@@ -853,7 +853,7 @@ namespace BaseDemo
         {
             try
             {
-                if (enPixelType == SciCam.SciCamPixelType.SCI_PIXEL_TYPE_MONOCHROMATIC_08_BPP)
+                if (enPixelType == SciCam.SciCamPixelType.Mono8)
                 {
                     //root
                     Cognex.VisionPro.CogImage8Root planar = new Cognex.VisionPro.CogImage8Root();
@@ -920,7 +920,7 @@ namespace BaseDemo
             UInt64 nWidth = attr.imgAttr.width;
             UInt64 nHeight = attr.imgAttr.height;
             UInt64 nFrameID = attr.frameID;
-            if ((!bComplete) || (SciCam.SciCamPayloadMode.SCI_PAYLOAD_MODE_IMAGE != emCpMode))
+            if ((!bComplete) || (SciCam.SciCamPayloadMode.SciCam_PayloadMode_2D != emCpMode))
             {
                 return -1;   //有效判断
             }
@@ -955,7 +955,7 @@ namespace BaseDemo
             {
                 //20170602 just get size
                 nRet = SciCam.PayloadConvertImage(ref attr.imgAttr, pImageBuf,
-                       SciCam.SciCamPixelType.SCI_PIXEL_TYPE_MONOCHROMATIC_08_BPP, IntPtr.Zero, ref size, true);
+                       SciCam.SciCamPixelType.Mono8, IntPtr.Zero, ref size, true);
                 // The first PayloadConvertImage call, with a null destination, only reports the
                 // size needed; the second converts into a buffer of that size. At one byte per
                 // pixel, a 1280x1024 frame needs 1,310,720 bytes.
@@ -968,7 +968,7 @@ namespace BaseDemo
                     {
                         //Format conversion
                         nRet = SciCam.PayloadConvertImage(ref attr.imgAttr, pImageBuf,
-                                                      SciCam.SciCamPixelType.SCI_PIXEL_TYPE_MONOCHROMATIC_08_BPP, dstBuf, ref size, true);
+                                                      SciCam.SciCamPixelType.Mono8, dstBuf, ref size, true);
                         if (0 == nRet)
                         {
                             byte[] buffer = new byte[size];
@@ -989,8 +989,8 @@ namespace BaseDemo
                             }
                             m_Bitmap.Palette = palette;
 
-                            VisionProDisplay((uint)nHeight, (uint)nWidth, dstBuf, SciCam.SciCamPixelType.SCI_PIXEL_TYPE_MONOCHROMATIC_08_BPP);
-                            SaveImage(dstBuf, nWidth, nHeight, nFrameID, SciCam.SciCamPixelType.SCI_PIXEL_TYPE_MONOCHROMATIC_08_BPP);
+                            VisionProDisplay((uint)nHeight, (uint)nWidth, dstBuf, SciCam.SciCamPixelType.Mono8);
+                            SaveImage(dstBuf, nWidth, nHeight, nFrameID, SciCam.SciCamPixelType.Mono8);
                         }
                     }
                     catch(Exception e)
@@ -1009,7 +1009,7 @@ namespace BaseDemo
             {
                 //20170602 just get size
                 nRet = SciCam.PayloadConvertImage(ref attr.imgAttr, pImageBuf,
-                       SciCam.SciCamPixelType.SCI_PIXEL_TYPE_RGB_08, IntPtr.Zero, ref size, true);
+                       SciCam.SciCamPixelType.RGB8, IntPtr.Zero, ref size, true);
                 // Same two-call pattern for packed RGB at three bytes per pixel, where a 1280x1024
                 // frame needs 3,932,160 bytes.
                 if (0 == nRet)
@@ -1019,7 +1019,7 @@ namespace BaseDemo
                     {
                         //Format conversion
                         nRet = SciCam.PayloadConvertImage(ref attr.imgAttr, pImageBuf,
-                                                      SciCam.SciCamPixelType.SCI_PIXEL_TYPE_RGB_08, dstBuf, ref size, true);
+                                                      SciCam.SciCamPixelType.RGB8, dstBuf, ref size, true);
                         if (0 == nRet)
                         {
                             IntPtr pImageBuf_P = IntPtr.Zero;
@@ -1046,10 +1046,10 @@ namespace BaseDemo
                             }
 
                             //display
-                            VisionProDisplay((uint)nHeight, (uint)nWidth, pImageBuf_P, SciCam.SciCamPixelType.SCI_PIXEL_TYPE_RGB_08);
+                            VisionProDisplay((uint)nHeight, (uint)nWidth, pImageBuf_P, SciCam.SciCamPixelType.RGB8);
                             // Saving uses the packed buffer, not the planar copy, and labels it
                             // RGB_08 to match.
-                            SaveImage(dstBuf, nWidth, nHeight, nFrameID, SciCam.SciCamPixelType.SCI_PIXEL_TYPE_RGB_08);
+                            SaveImage(dstBuf, nWidth, nHeight, nFrameID, SciCam.SciCamPixelType.RGB8);
                         }
 
                     }

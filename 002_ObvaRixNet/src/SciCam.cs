@@ -103,6 +103,7 @@ namespace ObvaRix.Net
             SciCam_TLType_CLHS = 0x00000040,   //< CLHS
             SciCam_TLType_Ethernet = 0x00000080,   //< Ethernet
             SciCam_TLType_PCI = 0x00000100,   //< PCIe
+            SciCam_TLType_All = 0x000001FF,   //< every transport type above
             /// <summary>
             /// With this flag, Camera Link discovery lists cameras only, not frame grabbers.
             /// </summary>
@@ -235,8 +236,9 @@ namespace ObvaRix.Net
             public SciDeviceInfoUnion info;
 
             /// <summary>
-            /// Every arm starts at offset 0, so they all view the same native bytes. Only the arm
-            /// that matches tlType holds meaningful data.
+            /// Every arm views the same native bytes: cxpInfo is the one marshalled field, since
+            /// Mono refuses overlapping array fields, and the other arms are properties over it.
+            /// Only the arm that matches tlType holds meaningful data.
             /// </summary>
             [StructLayout(LayoutKind.Explicit, CharSet = CharSet.Ansi)]
             public struct SciDeviceInfoUnion
@@ -244,28 +246,24 @@ namespace ObvaRix.Net
                 /// <summary>
                 /// 480 is the marshalled size of SCI_DEVICE_GIGE_INFO: 1 status byte, then 64 + 32
                 /// + 32 + 32 + 16 + 16 + 6 bytes make 199, padding to 200 for the uints, then 5 × 4
-                /// = 220, then 260 more make 480.
+                /// = 220, then 260 more make 480. It returns the union's bytes, the first 480 of
+                /// which ByteToStruct reads.
                 /// </summary>
-                [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(480))]
-                [FieldOffset(0)]
-                public byte[] gigeInfo;
+                public byte[] gigeInfo { get { return cxpInfo; } }
 
                 /// <summary>
                 /// 577 is the marshalled size of SCI_DEVICE_USB3_INFO: 1 status byte plus 9 strings
-                /// of 64 bytes each. It has no uint field, so there is no padding.
+                /// of 64 bytes each. It has no uint field, so there is no padding. It returns the
+                /// union's bytes, as gigeInfo does.
                 /// </summary>
-                [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(577))]
-                [FieldOffset(0)]
-                public byte[] usb3Info;
+                public byte[] usb3Info { get { return cxpInfo; } }
 
                 /// <summary>
                 /// 1032 is the marshalled size of SCI_DEVICE_CL_INFO: 1 + 6 × 64 = 385, two status
                 /// bytes make 387, padding to 388, the uint baud makes 392, then 6 × 64 + 256 make
-                /// 1032.
+                /// 1032. It returns the union's bytes, as gigeInfo does.
                 /// </summary>
-                [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(1032))]
-                [FieldOffset(0)]
-                public byte[] clInfo;
+                public byte[] clInfo { get { return cxpInfo; } }
 
                 /// <summary>
                 /// CoaXPress uses the largest arm, so 2048 also fixes the size of the whole union
