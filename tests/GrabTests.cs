@@ -67,7 +67,7 @@ namespace BaseDemo.Tests
         }
 
         [Fact]
-        public void StrategiesTakeTheOldestTheNewestOrTheUpcomingFrame()
+        public async Task StrategiesTakeTheOldestTheNewestOrTheUpcomingFrame()
         {
             using (OpenCamera cam = Triggered())
             {
@@ -89,7 +89,7 @@ namespace BaseDemo.Tests
                 Trigger(cam, 1);
                 Task later = Task.Run(() => { Thread.Sleep(100); cam.Dev.SetCommandValue("TriggerSoftware"); });
                 Assert.Equal(7UL, GrabId(cam));
-                later.Wait();
+                await later;
             }
         }
 
