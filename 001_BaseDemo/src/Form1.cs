@@ -1048,7 +1048,7 @@ namespace BaseDemo
                             //display
                             VisionProDisplay((uint)nHeight, (uint)nWidth, pImageBuf_P, SciCam.SciCamPixelType.RGB8);
                             // Saving uses the packed buffer, not the planar copy, and labels it
-                            // RGB_08 to match.
+                            // RGB8 to match.
                             SaveImage(dstBuf, nWidth, nHeight, nFrameID, SciCam.SciCamPixelType.RGB8);
                         }
 

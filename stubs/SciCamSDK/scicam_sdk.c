@@ -5,7 +5,6 @@
  * simulated cameras' state and the caller's input. Image files and JPEG frames are encoded by
  * FreeImage; recordings are Motion-JPEG AVI files.
  */
-#include <errno.h>
 #include <math.h>
 #include <pthread.h>
 #include <stdarg.h>
@@ -13,7 +12,6 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
-#include <strings.h>
 #include <time.h>
 #include <FreeImage.h>
 
@@ -40,7 +38,6 @@
 #define E_NODE_WRITE_FORBIDDEN   100100043u
 #define E_NODE_TYPE_UNMATCH      100100045u
 #define E_NODE_VALUE             100100046u
-#define E_IMAGE_INVALID          100100050u
 #define E_IMAGE_CREATE_FAILED    100100051u
 #define E_IMAGE_TYPE_NOT_SUPPORT 100100052u
 #define E_IMAGE_FORMAT           100100055u
