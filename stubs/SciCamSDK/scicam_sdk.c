@@ -814,21 +814,27 @@ static int access_mode(const Dev *d, const NodeDef *n)
     return (n->flags & F_RO) || ((n->flags & F_LOCK) && d->grabbing) ? ACC_RO : ACC_RW;
 }
 
+/* Looks up an open device whose camera has the XML map xml, with the global lock held. */
+static uint32_t open_map(void *h, int xml, Dev **pd)
+{
+    uint32_t ret = open_dev(h, pd);
+    if (ret == OK && (xml < 0 || xml >= XML_COUNT)) {
+        ret = E_NODE_XML_TYPE;
+    } else if (ret == OK && !has_map((*pd)->cam, xml)) {
+        ret = E_NOT_SUPPORT;
+    }
+    return ret;
+}
+
 /*
  * Finds a node of an open device with the global lock held. type < 0 takes any type; a write
  * also checks the access mode.
  */
 static uint32_t find_node(void *h, int xml, const char *key, int type, int write, Dev **pd, const NodeDef **pn, Value **pv)
 {
-    uint32_t ret = open_dev(h, pd);
+    uint32_t ret = open_map(h, xml, pd);
     if (ret != OK) {
         return ret;
-    }
-    if (xml < 0 || xml >= XML_COUNT) {
-        return E_NODE_XML_TYPE;
-    }
-    if (!has_map((*pd)->cam, xml)) {
-        return E_NOT_SUPPORT;
     }
     if (!key) {
         return E_PARAM_INVALID;
@@ -1025,12 +1031,7 @@ API uint32_t SciCam_GetNodesEx(void *h, int xml, CAM_NODE *nodes, uint32_t *coun
     }
     lock();
     Dev *d = NULL;
-    uint32_t ret = open_dev(h, &d);
-    if (ret == OK && (xml < 0 || xml >= XML_COUNT)) {
-        ret = E_NODE_XML_TYPE;
-    } else if (ret == OK && !has_map(d->cam, xml)) {
-        ret = E_NOT_SUPPORT;
-    }
+    uint32_t ret = open_map(h, xml, &d);
     if (ret == OK) {
         uint32_t needed = (uint32_t)MAPS[xml].count;
         if (nodes && *count < needed) {
@@ -1058,12 +1059,7 @@ API uint32_t SciCam_FeatureSaveEx(void *h, int xml, const char *file)
 {
     lock();
     Dev *d = NULL;
-    uint32_t ret = open_dev(h, &d);
-    if (ret == OK && (xml < 0 || xml >= XML_COUNT)) {
-        ret = E_NODE_XML_TYPE;
-    } else if (ret == OK && !has_map(d->cam, xml)) {
-        ret = E_NOT_SUPPORT;
-    }
+    uint32_t ret = open_map(h, xml, &d);
     FILE *f = ret == OK && file ? fopen(file, "w") : NULL;
     if (ret == OK && !f) {
         ret = E_FILE_OPEN_FAILED;
@@ -1102,12 +1098,7 @@ API uint32_t SciCam_FeatureLoadEx(void *h, int xml, const char *file)
 {
     lock();
     Dev *d = NULL;
-    uint32_t ret = open_dev(h, &d);
-    if (ret == OK && (xml < 0 || xml >= XML_COUNT)) {
-        ret = E_NODE_XML_TYPE;
-    } else if (ret == OK && !has_map(d->cam, xml)) {
-        ret = E_NOT_SUPPORT;
-    }
+    uint32_t ret = open_map(h, xml, &d);
     unlock();
     if (ret != OK) {
         return ret;
@@ -1973,20 +1964,19 @@ API uint32_t SciCam_LP3D_SetGrabType(void *h, int32_t mode)
     return ret;
 }
 
-static Payload *lp3d_payload(void *payload)
+/* A laser-profile payload: unknown payload or null out -> PARAM_INVALID, another kind -> IMAGE_TYPE_NOT_SUPPORT. */
+static uint32_t lp3d_payload(void *payload, const void *out, Payload **pp)
 {
-    Payload *p = payload_of(payload);
-    return p && p->devType == DEV_3DLP ? p : NULL;
+    *pp = payload_of(payload);
+    return !*pp || !out ? E_PARAM_INVALID : (*pp)->devType != DEV_3DLP ? E_IMAGE_TYPE_NOT_SUPPORT : OK;
 }
 
 API uint32_t SciCam_Payload_LP3D_GetMeta(void *payload, LP3D_META *meta)
 {
-    Payload *p = payload_of(payload);
-    if (!p || !meta) {
-        return E_PARAM_INVALID;
-    }
-    if (p->devType != DEV_3DLP) {
-        return E_IMAGE_TYPE_NOT_SUPPORT;
+    Payload *p;
+    uint32_t ret = lp3d_payload(payload, meta, &p);
+    if (ret != OK) {
+        return ret;
     }
     memset(meta, 0, sizeof(*meta));
     meta->version = 1;
@@ -2007,9 +1997,10 @@ API uint32_t SciCam_Payload_LP3D_GetMeta(void *payload, LP3D_META *meta)
 
 API uint32_t SciCam_Payload_LP3D_GetImage(void *payload, void **img)
 {
-    Payload *p = lp3d_payload(payload);
-    if (!p || !img) {
-        return payload_of(payload) && img ? E_IMAGE_TYPE_NOT_SUPPORT : E_PARAM_INVALID;
+    Payload *p;
+    uint32_t ret = lp3d_payload(payload, img, &p);
+    if (ret != OK) {
+        return ret;
     }
     if (p->mode != MODE_LP3D_IMAGE) {
         return E_IMAGE_TYPE_NOT_SUPPORT;
@@ -2020,9 +2011,10 @@ API uint32_t SciCam_Payload_LP3D_GetImage(void *payload, void **img)
 
 API uint32_t SciCam_Payload_LP3D_GetPointCounts(void *payload, int64_t *count)
 {
-    Payload *p = lp3d_payload(payload);
-    if (!p || !count) {
-        return payload_of(payload) && count ? E_IMAGE_TYPE_NOT_SUPPORT : E_PARAM_INVALID;
+    Payload *p;
+    uint32_t ret = lp3d_payload(payload, count, &p);
+    if (ret != OK) {
+        return ret;
     }
     *count = (int64_t)p->width * p->height;
     return OK;
@@ -2030,9 +2022,10 @@ API uint32_t SciCam_Payload_LP3D_GetPointCounts(void *payload, int64_t *count)
 
 API uint32_t SciCam_Payload_LP3D_GetContour(void *payload, int32_t dataType, void *contour, const int32_t *invalidValue)
 {
-    Payload *p = lp3d_payload(payload);
-    if (!p || !contour) {
-        return payload_of(payload) && contour ? E_IMAGE_TYPE_NOT_SUPPORT : E_PARAM_INVALID;
+    Payload *p;
+    uint32_t ret = lp3d_payload(payload, contour, &p);
+    if (ret != OK) {
+        return ret;
     }
     if (p->mode == MODE_LP3D_IMAGE || (dataType != 4 && dataType != 2)) { /* INT or USHORT */
         return E_IMAGE_TYPE_NOT_SUPPORT;
@@ -2052,9 +2045,10 @@ API uint32_t SciCam_Payload_LP3D_GetContour(void *payload, int32_t dataType, voi
 
 API uint32_t SciCam_Payload_LP3D_GetGray(void *payload, uint8_t *gray)
 {
-    Payload *p = lp3d_payload(payload);
-    if (!p || !gray) {
-        return payload_of(payload) && gray ? E_IMAGE_TYPE_NOT_SUPPORT : E_PARAM_INVALID;
+    Payload *p;
+    uint32_t ret = lp3d_payload(payload, gray, &p);
+    if (ret != OK) {
+        return ret;
     }
     memcpy(gray, p->gray, (size_t)p->width * p->height);
     return OK;
