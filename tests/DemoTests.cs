@@ -34,9 +34,9 @@ namespace BaseDemo.Tests
                 string[] expected =
                 {
                     "[0] GigE: SIM-GE-2D (simulated)(SIMGE2D001)----[127.0.0.1]",
-                    "[1] U3V: SIM-U3-2D (simulated)(SIMU32D001)",
-                    "[2] GigE: SIM-GE-LP3D (simulated)(SIMGELP001)----[127.0.0.3]",
-                    "[3] GigE: SIM-GE-SL3D (simulated)(SIMGESL001)----[127.0.0.4]",
+                    "[2] U3V: SIM-U3-2D (simulated)(SIMU32D001)",
+                    "[3] GigE: SIM-GE-LP3D (simulated)(SIMGELP001)----[127.0.0.4]",
+                    "[4] GigE: SIM-GE-SL3D (simulated)(SIMGESL001)----[127.0.0.5]",
                 };
                 Assert.Equal(expected, Items(devices));
                 Assert.Equal(0, devices.SelectedIndex);

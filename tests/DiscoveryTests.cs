@@ -22,11 +22,11 @@ namespace BaseDemo.Tests
         {
             SciCam.SCI_DEVICE_INFO_LIST list = OpenCamera.Discover((uint)mask);
             Assert.Equal((uint)count, list.count);
-            TL[] all = { TL.SciCam_TLType_Gige, TL.SciCam_TLType_Usb3, TL.SciCam_TLType_Gige, TL.SciCam_TLType_Gige, TL.SciCam_TLType_CL, TL.SciCam_TLType_CL, TL.SciCam_TLType_CXP };
+            TL[] all = { TL.SciCam_TLType_Gige, TL.SciCam_TLType_CXP, TL.SciCam_TLType_Usb3, TL.SciCam_TLType_Gige, TL.SciCam_TLType_Gige, TL.SciCam_TLType_CL, TL.SciCam_TLType_CL };
             Assert.Equal(all.Where(t => (t & mask) != 0).Take(count), list.pDevInfo.Take(count).Select(d => d.tlType));
             if (mask == TL.SciCam_TLType_All)
             {
-                Assert.Equal(new[] { 2, 2, 3, 4, 2, 0, 2 }, list.pDevInfo.Take(count).Select(d => (int)d.devType));
+                Assert.Equal(new[] { 2, 2, 2, 3, 4, 2, 0 }, list.pDevInfo.Take(count).Select(d => (int)d.devType));
             }
         }
 

@@ -51,14 +51,14 @@ namespace BaseDemo.Tests
                 SciCam.PayloadGetImage(payload, ref src);
                 Assert.Equal(640 * 480, SciCam.PayloadGetConvertImageSize(ref attr, src, Pixel.Mono8));
                 Assert.Equal(640 * 480 * 3, SciCam.PayloadGetConvertImageSizeEx(ref attr, src, Pixel.RGB8));
-                byte[] mono = Convert(attr, src, Pixel.Mono8, true), bgr = Convert(attr, src, Pixel.RGB8, true);
+                byte[] mono = Convert(attr, src, Pixel.Mono8, true), rgbOut = Convert(attr, src, Pixel.RGB8, true);
                 int i = 7 * 640 + 5;
                 switch (format)
                 {
                     case "Mono8":
                         byte[] raw8 = Raw(payload, 640 * 480);
                         Assert.Equal(raw8, mono);
-                        Assert.Equal(new[] { raw8[i], raw8[i], raw8[i] }, new[] { bgr[3 * i], bgr[3 * i + 1], bgr[3 * i + 2] });
+                        Assert.Equal(new[] { raw8[i], raw8[i], raw8[i] }, new[] { rgbOut[3 * i], rgbOut[3 * i + 1], rgbOut[3 * i + 2] });
                         break;
                     case "Mono12":
                         byte[] raw16 = Raw(payload, 640 * 480 * 2);
@@ -68,18 +68,18 @@ namespace BaseDemo.Tests
                         break;
                     case "RGB8":
                         byte[] rgb = Raw(payload, 640 * 480 * 3);
-                        Assert.Equal(new[] { rgb[3 * i + 2], rgb[3 * i + 1], rgb[3 * i] }, new[] { bgr[3 * i], bgr[3 * i + 1], bgr[3 * i + 2] });
+                        Assert.Equal(new[] { rgb[3 * i], rgb[3 * i + 1], rgb[3 * i + 2] }, new[] { rgbOut[3 * i], rgbOut[3 * i + 1], rgbOut[3 * i + 2] });
                         Assert.Equal((77 * rgb[3 * i] + 150 * rgb[3 * i + 1] + 29 * rgb[3 * i + 2] + 128) >> 8, mono[i]);
                         break;
                     default:
                         // RGGB: the 2x2 cell by default, the 3x3 neighbourhood with algorithm 1
                         Func<int, int, int> at = (x, y) => Raw(payload, 640 * 480)[y * 640 + x];
-                        Assert.Equal(new[] { at(1, 1), (at(1, 0) + at(0, 1) + 1) / 2, at(0, 0) }, new int[] { bgr[0], bgr[1], bgr[2] });
+                        Assert.Equal(new[] { at(0, 0), (at(1, 0) + at(0, 1) + 1) / 2, at(1, 1) }, new int[] { rgbOut[0], rgbOut[1], rgbOut[2] });
                         byte[] bilinear = Convert(attr, src, Pixel.RGB8, true, 1);
                         int p = 641 * 3;
-                        Assert.Equal(at(1, 1), bilinear[p]);
+                        Assert.Equal(at(1, 1), bilinear[p + 2]);
                         Assert.Equal((at(1, 0) + at(0, 1) + at(2, 1) + at(1, 2) + 2) / 4, bilinear[p + 1]);
-                        Assert.Equal((at(0, 0) + at(2, 0) + at(0, 2) + at(2, 2) + 2) / 4, bilinear[p + 2]);
+                        Assert.Equal((at(0, 0) + at(2, 0) + at(0, 2) + at(2, 2) + 2) / 4, bilinear[p]);
                         break;
                 }
                 cam.Dev.FreePayload(payload);
@@ -112,24 +112,26 @@ namespace BaseDemo.Tests
         [Theory]
         [InlineData("Mono12", PixelFormat.Format8bppIndexed)]
         [InlineData("RGB8", PixelFormat.Format24bppRgb)]
-        public void PayloadToBitmapKeepsGreyAndColour(string format, PixelFormat expected)
+        public void PayloadToBitmapKeepsGreyAndColourOnPaddedRows(string format, PixelFormat expected)
         {
             using (OpenCamera cam = new OpenCamera(OpenCamera.Usb2D))
             {
+                // 638 pixels: bitmap rows are padded to 640 bytes for grey and 1916 for colour
+                Assert.Equal(SciCam.OBVARIX_OK, cam.Dev.SetIntValue("Width", 638));
                 IntPtr payload = Frame(cam, format);
                 Bitmap bitmap = null;
                 Assert.Equal(SciCam.OBVARIX_OK, SciCam.PayloadToBitmap(payload, ref bitmap));
                 Assert.Equal(expected, bitmap.PixelFormat);
                 Color c = bitmap.GetPixel(5, 7);
-                int i = 7 * 640 + 5;
+                int i = 7 * 638 + 5;
                 if (format == "RGB8")
                 {
-                    byte[] rgb = Raw(payload, 640 * 480 * 3);
+                    byte[] rgb = Raw(payload, 638 * 480 * 3);
                     Assert.Equal(new[] { rgb[3 * i], rgb[3 * i + 1], rgb[3 * i + 2] }, new[] { c.R, c.G, c.B });
                 }
                 else
                 {
-                    byte[] raw16 = Raw(payload, 640 * 480 * 2);
+                    byte[] raw16 = Raw(payload, 638 * 480 * 2);
                     Assert.Equal((raw16[2 * i] | raw16[2 * i + 1] << 8) >> 4, c.R);
                     Assert.True(c.R == c.G && c.G == c.B);
                 }
@@ -147,25 +149,25 @@ namespace BaseDemo.Tests
                 IntPtr payload = Frame(cam, "BayerRG8"), src = IntPtr.Zero;
                 SciCam.PayloadGetImage(payload, ref src);
                 SciCam.SCI_CAM_IMAGE_ATTRIBUTE attr = cam.Attribute(payload).imgAttr;
-                IntPtr bgr = SciCam.PayloadConvertImageManualFree(ref attr, src, Pixel.RGB8, true);
-                byte[] expected = OpenCamera.Bytes(bgr, 3 * 9);
+                IntPtr rgbOut = SciCam.PayloadConvertImageManualFree(ref attr, src, Pixel.RGB8, true);
+                byte[] expected = OpenCamera.Bytes(rgbOut, 3 * 9);
                 foreach (string ext in new[] { "bmp", "jpg", "tiff", "png" })
                 {
                     string file = Path.Combine(folder, "frame." + ext);
-                    Assert.Equal(SciCam.OBVARIX_OK, SciCam.PayloadSaveImage(file, Pixel.RGB8, bgr, 640, 480));
+                    Assert.Equal(SciCam.OBVARIX_OK, SciCam.PayloadSaveImage(file, Pixel.RGB8, rgbOut, 640, 480));
                     using (Bitmap saved = new Bitmap(file))
                     {
                         Assert.Equal(new Size(640, 480), saved.Size);
                         Color c = saved.GetPixel(8, 0);
                         int tolerance = ext == "jpg" ? 16 : 0;
-                        Assert.InRange(c.R - expected[26], -tolerance, tolerance);
-                        Assert.InRange(c.B - expected[24], -tolerance, tolerance);
+                        Assert.InRange(c.R - expected[24], -tolerance, tolerance);
+                        Assert.InRange(c.B - expected[26], -tolerance, tolerance);
                     }
                 }
-                Assert.Equal(SciCam.SCI_ERR_CAMERA_IMAGE_TYPE_NOT_SUPPORT, SciCam.PayloadSaveImage(Path.Combine(folder, "a.png"), Pixel.Mono12, bgr, 640, 480));
-                Assert.Equal(SciCam.SCI_ERR_CAMERA_IMAGE_CREATE_FAILED, SciCam.PayloadSaveImage(Path.Combine(folder, "a.gif"), Pixel.RGB8, bgr, 640, 480));
-                Assert.Equal(SciCam.SCI_ERR_CAMERA_IMAGE_CREATE_FAILED, SciCam.PayloadSaveImage(Path.Combine(folder, "no", "a.png"), Pixel.RGB8, bgr, 640, 480));
-                SciCam.FreeData(bgr);
+                Assert.Equal(SciCam.SCI_ERR_CAMERA_IMAGE_TYPE_NOT_SUPPORT, SciCam.PayloadSaveImage(Path.Combine(folder, "a.png"), Pixel.Mono12, rgbOut, 640, 480));
+                Assert.Equal(SciCam.SCI_ERR_CAMERA_IMAGE_CREATE_FAILED, SciCam.PayloadSaveImage(Path.Combine(folder, "a.gif"), Pixel.RGB8, rgbOut, 640, 480));
+                Assert.Equal(SciCam.SCI_ERR_CAMERA_IMAGE_CREATE_FAILED, SciCam.PayloadSaveImage(Path.Combine(folder, "no", "a.png"), Pixel.RGB8, rgbOut, 640, 480));
+                SciCam.FreeData(rgbOut);
                 cam.Dev.FreePayload(payload);
             }
             Directory.Delete(folder, true);

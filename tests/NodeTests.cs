@@ -44,7 +44,7 @@ namespace BaseDemo.Tests
             {
                 SciCam dev = cam.Dev;
                 SciCam.SCI_NODE_VAL_INT width = Int(dev, "Width");
-                Assert.Equal(new long[] { 640, 640, 64, 8 }, new[] { width.nVal, width.nMax, width.nMin, width.nInc });
+                Assert.Equal(new long[] { 640, 640, 64, 2 }, new[] { width.nVal, width.nMax, width.nMin, width.nInc });
                 Assert.Equal(SciCam.OBVARIX_OK, dev.SetIntValue("Width", 320));
                 Assert.Equal(320, Int(dev, "Width").nVal);
 

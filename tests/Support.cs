@@ -15,7 +15,7 @@ namespace BaseDemo.Tests
     /// <summary>A camera of the stand-in, found by discovery position, created and opened; closed and deleted on Dispose.</summary>
     sealed class OpenCamera : IDisposable
     {
-        public const int GigE2D = 0, Usb2D = 1, LaserProfile = 2, StructuredLight = 3, CameraLinkPort0 = 4, CameraLinkPort1 = 5, CoaXPress = 6;
+        public const int GigE2D = 0, CoaXPress = 1, Usb2D = 2, LaserProfile = 3, StructuredLight = 4, CameraLinkPort0 = 5, CameraLinkPort1 = 6;
 
         public readonly SciCam Dev = new SciCam();
         public SciCam.SCI_DEVICE_INFO Info;

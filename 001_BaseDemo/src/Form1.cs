@@ -879,13 +879,14 @@ namespace BaseDemo
                     Cognex.VisionPro.CogImage8Root planar_3 = new Cognex.VisionPro.CogImage8Root();
                     IntPtr pImage3 = new IntPtr(pImageBuf.ToInt64() + nWidth * nHeight * 2);
                     planar_3.Initialize((int)nWidth, (int)nHeight, pImage3, (int)nWidth, null);
-                    // Roots are passed in reverse plane order: the plane filled from each pixel's
-                    // third byte goes first.
+                    // Roots are passed in plane order: red, from each pixel's first byte, goes
+                    // first.
                     Cognex.VisionPro.CogImage24PlanarColor cogImage = new Cognex.VisionPro.CogImage24PlanarColor();
                     //3channel
-                    cogImage.SetRoots(planar_3, planar_2, planar_1);
+                    cogImage.SetRoots(planar_1, planar_2, planar_3);
 
-                    cogDisplayImage.Image = cogImage.ScaleImage((int)nWidth, (int)nHeight);
+                    Cognex.VisionPro.ICogImage scaled = cogImage.ScaleImage((int)nWidth, (int)nHeight);
+                    cogDisplayImage.BeginInvoke((MethodInvoker)(() => cogDisplayImage.Image = scaled));
                     GC.Collect();
                 }
             }

@@ -1860,8 +1860,9 @@ namespace ObvaRix.Net
         }
 
         /// <summary>
-        /// The bitmap is assigned only when a conversion succeeds. On other paths the caller's
-        /// reference keeps its previous value.
+        /// The bitmap is assigned only when a conversion succeeds. If building it then throws, the
+        /// reference is set to null and SCI_ERR_CAMERA_IMAGE_CREATE_FAILED is returned. On other
+        /// paths the caller's reference keeps its previous value and the error is returned.
         /// </summary>
         static public UInt32 PayloadToBitmap(IntPtr payload, ref System.Drawing.Bitmap bitmapImg)
         {
@@ -1935,7 +1936,11 @@ namespace ObvaRix.Net
                                 System.Runtime.InteropServices.Marshal.Copy(pDstData, bgRaw, 0, (int)dstSize); //将Unsafe里面的数据复制到前台分配的内存
                                 bitmapImg = new System.Drawing.Bitmap((int)u64Width, (int)u64Height, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
                                 System.Drawing.Imaging.BitmapData bmpData = bitmapImg.LockBits(new System.Drawing.Rectangle(0, 0, (int)u64Width, (int)u64Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
-                                System.Runtime.InteropServices.Marshal.Copy(bgRaw, 0, bmpData.Scan0, (int)dstSize);
+                                // Bitmap rows are padded to bmpData.Stride bytes, so each row is copied on its own.
+                                for (int y = 0; y < (int)u64Height; y++)
+                                {
+                                    System.Runtime.InteropServices.Marshal.Copy(bgRaw, y * (int)u64Width, bmpData.Scan0 + y * bmpData.Stride, (int)u64Width);
+                                }
                                 bitmapImg.UnlockBits(bmpData);
 
                                 // A Format8bppIndexed bitmap does not come with a grey palette.
@@ -1953,6 +1958,8 @@ namespace ObvaRix.Net
                         }
                         catch (Exception)
                         {
+                            bitmapImg = null;
+                            u32Ret = SCI_ERR_CAMERA_IMAGE_CREATE_FAILED;
                         }
                         finally
                         {
@@ -1984,13 +1991,25 @@ namespace ObvaRix.Net
                                 System.Runtime.InteropServices.Marshal.Copy(pDstData, bgRaw, 0, (int)dstSize); //将Unsafe里面的数据复制到前台分配的内存
                                 bitmapImg = new System.Drawing.Bitmap((int)u64Width, (int)u64Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                                 System.Drawing.Imaging.BitmapData bmpData = bitmapImg.LockBits(new System.Drawing.Rectangle(0, 0, (int)u64Width, (int)u64Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-                                System.Runtime.InteropServices.Marshal.Copy(bgRaw, 0, bmpData.Scan0, (int)dstSize);
+                                // RGB8 puts red first, while a Format24bppRgb bitmap keeps each pixel blue first.
+                                for (int i = 0; i + 2 < bgRaw.Length; i += 3)
+                                {
+                                    byte red = bgRaw[i];
+                                    bgRaw[i] = bgRaw[i + 2];
+                                    bgRaw[i + 2] = red;
+                                }
+                                // Rows are padded to bmpData.Stride bytes, as in the mono branch.
+                                for (int y = 0; y < (int)u64Height; y++)
+                                {
+                                    System.Runtime.InteropServices.Marshal.Copy(bgRaw, y * (int)u64Width * 3, bmpData.Scan0 + y * bmpData.Stride, (int)u64Width * 3);
+                                }
                                 bitmapImg.UnlockBits(bmpData);
                             }
                         }
                         catch (Exception)
                         {
-
+                            bitmapImg = null;
+                            u32Ret = SCI_ERR_CAMERA_IMAGE_CREATE_FAILED;
                         }
                         finally
                         {
@@ -2000,7 +2019,7 @@ namespace ObvaRix.Net
                     break;
             }
 
-            return OBVARIX_OK;
+            return u32Ret;
         }
 
         static public UInt32 PayloadGetChunkList(IntPtr payload, ref SCI_CAM_CHUNK_LIST pChunkList)
@@ -2064,6 +2083,7 @@ namespace ObvaRix.Net
             IntPtr dstImg = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)dstImgSize);
             if (NativeMethods.SciCam_Payload_ConvertImage(ref imgAttr, srcImg, outType, dstImg, ref dstImgSize, zoom) != OBVARIX_OK)
             {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(dstImg);
                 return IntPtr.Zero;
             }
             return dstImg;
@@ -2085,6 +2105,7 @@ namespace ObvaRix.Net
             IntPtr dstImg = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)dstImgSize);
             if (NativeMethods.SciCam_Payload_ConvertImageEx(ref imgAttr, srcImg, outType, dstImg, ref dstImgSize, zoom, algorithmType) != OBVARIX_OK)
             {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(dstImg);
                 return IntPtr.Zero;
             }
             return dstImg;
@@ -2144,6 +2165,7 @@ namespace ObvaRix.Net
                     // The contour buffer is handed to the caller, who releases it with FreeData.
                     return intPtr;
                 }
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(intPtr);
             }
             else if (dataType == SciCamPayloadDataType.SciCam_Payload_DataType_USHORT)
             {
@@ -2154,6 +2176,7 @@ namespace ObvaRix.Net
                     System.Runtime.InteropServices.Marshal.FreeHGlobal(pInvalidVal);
                     return shortPtr;
                 }
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(shortPtr);
             }
 
             System.Runtime.InteropServices.Marshal.FreeHGlobal(pInvalidVal);
@@ -2182,6 +2205,7 @@ namespace ObvaRix.Net
                 return charPtr;
             }
 
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(charPtr);
             return IntPtr.Zero;
         }
 

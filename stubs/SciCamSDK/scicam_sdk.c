@@ -225,7 +225,7 @@ enum {
     N_VENDOR, N_MODEL, N_SERIAL, N_USER_ID, N_CAMERA_COUNT
 };
 static const NodeDef CAMERA_NODES[N_CAMERA_COUNT] = {
-    {"Width", T_INT, F_LOCK, VIS_BEGINNER, 2, "Width of the image in pixels", 64, 640, 8},
+    {"Width", T_INT, F_LOCK, VIS_BEGINNER, 2, "Width of the image in pixels", 64, 640, 2},
     {"Height", T_INT, F_LOCK, VIS_BEGINNER, 2, "Height of the image in pixels", 64, 480, 2},
     {"PixelFormat", T_ENUM, F_LOCK, VIS_BEGINNER, 2, "Format of the pixels", 0, 0, 0, 0, 0, PIXEL_FORMATS, 4},
     {"TriggerMode", T_ENUM, 0, VIS_BEGINNER, 2, "Whether frames wait for a trigger", 0, 0, 0, 0, 0, OFF_ON, 2},
@@ -352,12 +352,12 @@ static void init_cams(void)
 {
     static const struct { int tl, devType, clPort, hasCamera; const char *model, *serial; } defs[7] = {
         {TL_GIGE, DEV_2D, 0, 1, "SIM-GE-2D (simulated)", "SIMGE2D001"},
+        {TL_CXP, DEV_2D, 0, 1, "SIM-CXP-2D (simulated)", "SIMCXP0001"},
         {TL_USB3, DEV_2D, 0, 1, "SIM-U3-2D (simulated)", "SIMU32D001"},
         {TL_GIGE, DEV_3DLP, 0, 1, "SIM-GE-LP3D (simulated)", "SIMGELP001"},
         {TL_GIGE, DEV_3DSL, 0, 1, "SIM-GE-SL3D (simulated)", "SIMGESL001"},
         {TL_CL, DEV_2D, 0, 1, "SIM-CL-2D (simulated)", "SIMCL00100"},
         {TL_CL, DEV_UNKNOWN, 1, 0, "SIM-CL-GRABBER (simulated)", "SIMCL00101"},
-        {TL_CXP, DEV_2D, 0, 1, "SIM-CXP-2D (simulated)", "SIMCXP0001"},
     };
     for (int i = 0; i < 7; i++) {
         Cam *c = &g_cams[i];
@@ -1703,9 +1703,7 @@ static uint32_t convert(const IMAGE_ATTRIBUTE *a, const uint8_t *src, int outTyp
             if (out == 1) {
                 dst[i] = grey >= 0 ? (uint8_t)grey : (uint8_t)((77 * rgb[0] + 150 * rgb[1] + 29 * rgb[2] + 128) >> 8);
             } else {
-                dst[3 * i] = rgb[2];
-                dst[3 * i + 1] = rgb[1];
-                dst[3 * i + 2] = rgb[0];
+                memcpy(&dst[3 * i], rgb, 3);
             }
         }
     }
@@ -1723,12 +1721,21 @@ API uint32_t SciCam_Payload_ConvertImageEx(const IMAGE_ATTRIBUTE *a, const uint8
     return convert(a, src, outType, dst, size, zoom, algorithm);
 }
 
-/* A FreeImage bitmap of a Mono8 or RGB8 buffer as ConvertImage lays it out (blue, green, red). */
+/* A FreeImage bitmap of a Mono8 or RGB8 buffer as ConvertImage lays it out (red, green, blue). */
 static FIBITMAP *to_dib(const uint8_t *img, uint32_t w, uint32_t h, int pixelType)
 {
     unsigned bpp = pixelType == PIX_MONO8 ? 8 : 24;
-    return FreeImage_ConvertFromRawBits((BYTE *)img, (int)w, (int)h, (int)(w * bpp / 8), bpp, FI_RGBA_RED_MASK,
-                                        FI_RGBA_GREEN_MASK, FI_RGBA_BLUE_MASK, TRUE);
+    FIBITMAP *dib = FreeImage_ConvertFromRawBits((BYTE *)img, (int)w, (int)h, (int)(w * bpp / 8), bpp, FI_RGBA_RED_MASK,
+                                                 FI_RGBA_GREEN_MASK, FI_RGBA_BLUE_MASK, TRUE);
+    for (uint32_t y = 0; dib && bpp == 24 && y < h; y++) {
+        BYTE *line = FreeImage_GetScanLine(dib, (int)y);
+        for (uint32_t x = 0; x < w; x++) {
+            BYTE red = line[3 * x], blue = line[3 * x + 2];
+            line[3 * x + FI_RGBA_RED] = red;
+            line[3 * x + FI_RGBA_BLUE] = blue;
+        }
+    }
+    return dib;
 }
 
 API uint32_t SciCam_Payload_SaveImage(const char *path, int32_t pixelType, const uint8_t *img, int64_t width, int64_t height)
