@@ -1258,7 +1258,7 @@ static int fill_sl3d(Payload *p)
     return 1;
 }
 
-/* Makes the next frame from the camera's nodes, with the lock held. */
+/* Makes the next frame from the camera's nodes; called with the lock held, which is let go while the pixels are made. */
 static Payload *make_frame(Dev *d)
 {
     Cam *c = d->cam;
@@ -1284,16 +1284,17 @@ static Payload *make_frame(Dev *d)
         static const int MODES[4] = {MODE_LP3D_IMAGE, MODE_LP3D_IMAGE, MODE_LP3D_CONTOUR, MODE_LP3D_BATCH};
         p->mode = MODES[c->lp3dMode];
         p->pixelType = PIX_COORD3D_C16;
-        ok = fill_lp3d(p, p->mode);
     } else if (c->devType == DEV_3DSL) {
         p->mode = MODE_UNKNOWN;
         p->pixelType = PIX_COORD3D_C32F;
-        ok = fill_sl3d(p);
     } else {
         p->mode = MODE_2D;
         p->pixelType = (int)v[N_PIXEL_FORMAT].i;
-        ok = fill_2d(p, p->pixelType);
     }
+    /* A frame slower to make than the frame period must not keep Grab and StopGrabbing waiting. */
+    unlock();
+    ok = c->devType == DEV_3DLP ? fill_lp3d(p, p->mode) : c->devType == DEV_3DSL ? fill_sl3d(p) : fill_2d(p, p->pixelType);
+    lock();
     p->next = g_payloads;
     g_payloads = p;
     if (!ok) {
