@@ -53,6 +53,9 @@ namespace BaseDemo.Tests
             using (DemoWindow w = new DemoWindow())
             {
                 w.Open(1);
+                SciCam.SCI_NODE_VAL_STRING serial = new SciCam.SCI_NODE_VAL_STRING();
+                Assert.Equal(SciCam.OBVARIX_OK, w.Camera.GetStringValue("DeviceSerialNumber", ref serial));
+                Assert.Equal("SIMU32D001", serial.val);
                 ComboBox formats = w.Get<ComboBox>("comboBox_pixelFormat");
                 Assert.Equal(new[] { "Mono8", "Mono12", "BayerRG8", "RGB8" }, Items(formats));
                 Assert.Equal("Mono8", formats.SelectedItem);
@@ -92,7 +95,7 @@ namespace BaseDemo.Tests
         }
 
         [Fact]
-        public void SetParameterWritesWholeNumbersAndGetParameterShowsThemWithTheFrameRate()
+        public void SetParameterWritesWholeAndDecimalNumbersAndGetParameterShowsThemWithTheFrameRate()
         {
             using (DemoWindow w = new DemoWindow())
             {
@@ -104,6 +107,13 @@ namespace BaseDemo.Tests
                 exposure.Text = gain.Text = rate.Text = "";
                 w.Click("button_getParameter");
                 Assert.Equal(new[] { "50000", "6", "20" }, new[] { exposure.Text, gain.Text, rate.Text });
+
+                exposure.Text = "1500.5";
+                gain.Text = "2.5";
+                w.Click("button_setParameter");
+                exposure.Text = gain.Text = "";
+                w.Click("button_getParameter");
+                Assert.Equal(new[] { "1500.5", "2.5" }, new[] { exposure.Text, gain.Text });
             }
         }
 
@@ -121,15 +131,16 @@ namespace BaseDemo.Tests
         }
 
         [Theory]
-        [InlineData("Mono8", 40)]
-        [InlineData("Mono12", 10)]
-        [InlineData("BayerRG8", -1)]
-        [InlineData("RGB8", -1)]
-        public void LiveViewShowsMovingFramesInTheirColoursUntilStopped(string format, int greyStepOver40Pixels)
+        [InlineData("Mono8", 40, 640)]
+        [InlineData("Mono12", 10, 640)]
+        [InlineData("BayerRG8", -1, 640)]
+        [InlineData("RGB8", -1, 638)]
+        public void LiveViewShowsMovingFramesInTheirColoursUntilStopped(string format, int greyStepOver40Pixels, int width)
         {
             using (DemoWindow w = new DemoWindow())
             {
                 w.Open(0);
+                Assert.Equal(SciCam.OBVARIX_OK, w.Camera.SetIntValue("Width", width));
                 w.Get<ComboBox>("comboBox_pixelFormat").SelectedItem = format;
                 w.Click("button_startGrabbing");
                 DemoWindow.WaitFor(() => w.Shown != null, "a frame");

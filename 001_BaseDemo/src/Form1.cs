@@ -344,20 +344,20 @@ namespace BaseDemo
         {
             //获取整型和浮点型节点时，需要调用相同类型的方式获取，节点类型区分使用不同接口
             string[] ExposureTimeNode = { "ExposureTime", "ExposureTimeAbs", "ExposureTimeRaw" };
-            // Text that is not a whole number, such as "1500.5", writes nothing and returns 0, so
-            // SetParameter shows no error. Otherwise names are tried in order, an integer write
-            // first and then a float write, stopping at the first success. If all fail, the last
-            // error is returned.
+            // Text that is not a number writes nothing and returns 0, so SetParameter shows no
+            // error. Otherwise names are tried in order, an integer write first and then a float
+            // write, stopping at the first success; text that is not a whole number, such as
+            // "1500.5", skips the integer write. If all fail, the last error is returned.
             UInt32 nRet = 0;
             string Value = textBox_exposure.Text;              //获取界面的设置的值
             int nValue = 0;
             bool bParse = int.TryParse(Value, out nValue);    //判断当前输入值是否整型
-            if (bParse)
+            if (bParse || double.TryParse(Value, out _))
             {
                 //部分浮点节点可以用整型和浮点型两种方式设置
                 for (int i = 0; i < ExposureTimeNode.Count(); i++)
                 {
-                    nRet = m_currentDev.SetIntValue(ExposureTimeNode[i], nValue);
+                    nRet = int.TryParse(Value, out nValue) ? m_currentDev.SetIntValue(ExposureTimeNode[i], nValue) : SciCam.SCI_ERR_CAMERA_NODE_VALUE;
                     if (0 != nRet)
                     {
                         double dValue = 0;
@@ -416,17 +416,17 @@ namespace BaseDemo
         private UInt32 SetGain()
         {
             string[] GainNode = { "Gain", "GainRaw" };
-            // Same rules as SetExposureTime, including that non-integer text writes nothing and
-            // returns 0.
+            // Same rules as SetExposureTime, including that text that is not a number writes
+            // nothing and returns 0.
             UInt32 nRet = 0;
             string Value = textBox_gain.Text;              //获取界面的设置的值
             int nValue = 0;
             bool bParse = int.TryParse(Value, out nValue);    //判断当前输入值是否整型
-            if (bParse)
+            if (bParse || double.TryParse(Value, out _))
             {
                 for (int i = 0; i < GainNode.Count(); i++)
                 {
-                    nRet = m_currentDev.SetIntValue(GainNode[i], nValue);
+                    nRet = int.TryParse(Value, out nValue) ? m_currentDev.SetIntValue(GainNode[i], nValue) : SciCam.SCI_ERR_CAMERA_NODE_VALUE;
                     if (0 != nRet)
                     {
                         double dValue = 0;
@@ -589,7 +589,7 @@ namespace BaseDemo
             }
 
             // The "[i]" prefix is the index into pDevInfo. Only GigE and USB entries are added,
-            // and OpenDevice takes the combo position as this index.
+            // so OpenDevice reads this index back from the prefix.
             for (int i = 0; i < m_stDevList.count; i++)
             {
                 stDevInfo = m_stDevList.pDevInfo[i];
@@ -637,6 +637,10 @@ namespace BaseDemo
                 ShowMsg("Please select a device first!", 0);
                 return;
             }
+
+            // The item's "[i]" prefix, not its position in the box, is the index into pDevInfo.
+            string strItem = comboBox_devList.SelectedItem.ToString();
+            nIndex = int.Parse(strItem.Substring(1, strItem.IndexOf(']') - 1));
 
             //open selected device
             UInt32 nErrorNum = m_currentDev.CreateDevice(ref m_stDevList.pDevInfo[nIndex]);
@@ -705,6 +709,7 @@ namespace BaseDemo
             // flag is cleared, so the loop ends once its current Grab returns.
             m_bThreadState = true;
             m_hGrabThread = new Thread(GrabThreadProcess);
+            m_hGrabThread.IsBackground = true;
             m_hGrabThread.Start();
 
             UInt32 nErrorNum = m_currentDev.StartGrabbing();
@@ -843,7 +848,8 @@ namespace BaseDemo
 
         /// <summary>
         /// Height comes before width in this parameter list, and callers pass (nHeight, nWidth).
-        /// Rows are taken as tightly packed: the row stride given to VisionPro is nWidth.
+        /// Rows are taken as tightly packed: the row stride given to VisionPro is nWidth. The scaled
+        /// copy is handed to the display on the display's own thread.
         /// </summary>
         private void VisionProDisplay(
          UInt32 nHeight,
@@ -862,7 +868,8 @@ namespace BaseDemo
                     Cognex.VisionPro.CogImage8Grey cogImage = new Cognex.VisionPro.CogImage8Grey();
                     cogImage.SetRoot(planar);
 
-                    cogDisplayImage.Image = cogImage.ScaleImage((int)nWidth, (int)nHeight);
+                    Cognex.VisionPro.ICogImage scaled = cogImage.ScaleImage((int)nWidth, (int)nHeight);
+                    cogDisplayImage.BeginInvoke((MethodInvoker)(() => cogDisplayImage.Image = scaled));
                     GC.Collect();
                 }
                 else
@@ -901,8 +908,9 @@ namespace BaseDemo
         private int GetConvertedInfo(IntPtr payload)
         {
             // Returns -1 for a null payload, an unreadable attribute, an incomplete frame, a
-            // non-image payload or a failed image fetch. Otherwise it returns 0, including when
-            // the conversion itself fails.
+            // non-image payload, a failed image fetch or an exception while converting,
+            // displaying or saving. Otherwise it returns 0, including when the conversion itself
+            // fails.
             if (IntPtr.Zero == payload)
             {
                 return -1;
@@ -989,6 +997,7 @@ namespace BaseDemo
                                 palette.Entries[i] = Color.FromArgb(i, i, i);
                             }
                             m_Bitmap.Palette = palette;
+                            m_Bitmap.Dispose();
 
                             VisionProDisplay((uint)nHeight, (uint)nWidth, dstBuf, SciCam.SciCamPixelType.Mono8);
                             SaveImage(dstBuf, nWidth, nHeight, nFrameID, SciCam.SciCamPixelType.Mono8);
@@ -996,7 +1005,7 @@ namespace BaseDemo
                     }
                     catch(Exception e)
                     {
-                        ;
+                        return -1;
                     }
                     finally
                     {
@@ -1028,9 +1037,9 @@ namespace BaseDemo
                             unsafe  //The function of this block is to convert from pack format to PLANAR format that is suitable for VisionPro display
                             {
                                 byte* pRgbBuf = (byte*)dstBuf;
-                                // Width rounded up to a multiple of 4: 1001 becomes 1004, and 1280
-                                // stays 1280.
-                                uint nWidthEx = (uint)(((nWidth + 3) >> 2) << 2);
+                                // Rows of the planar copy are nWidth bytes long, as VisionProDisplay
+                                // reads them.
+                                uint nWidthEx = (uint)nWidth;
                                 for (int i = 0; i < (int)nHeight; i++)
                                 {
                                     for (int j = 0; j < (int)nWidth; j++)
@@ -1056,7 +1065,7 @@ namespace BaseDemo
                     }
                     catch (Exception e)
                     {
-                        ;
+                        return -1;
                     }
                     finally
                     {
@@ -1081,8 +1090,8 @@ namespace BaseDemo
                 if (0 == nErrorNum)
                 {
                     int nRet = GetConvertedInfo(payload);
+                    nErrorNum = m_currentDev.FreePayload(payload);
                 }
-                nErrorNum = m_currentDev.FreePayload(payload);
             }
             return;
         }
