@@ -269,7 +269,7 @@ namespace ObvaRix.Net
                 /// CoaXPress uses the largest arm, so 2048 also fixes the size of the whole union
                 /// and therefore of SCI_DEVICE_INFO.
                 /// </summary>
-                [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(2048))]
+                [MarshalAs(UnmanagedType.ByValArray, SizeConst = 2048)]
                 [FieldOffset(0)]
                 public byte[] cxpInfo;
             }
@@ -281,7 +281,7 @@ namespace ObvaRix.Net
             /// pDevInfo always holds 256 entries; only the first count are filled.
             /// </summary>
             public uint count;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(256))]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
             public SCI_DEVICE_INFO[] pDevInfo;
         }
         // 节点类型
@@ -352,7 +352,7 @@ namespace ObvaRix.Net
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
         public struct SCI_NODE_VAL_STRING
         {
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = (int)(1024))]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
             public String val;			                //< 值(字符串方式)
         };
 
@@ -360,7 +360,7 @@ namespace ObvaRix.Net
         public struct SCI_NODE_VAL_ENUM_ITEM
         {
             public Int64 val;			                //< 枚举条目值
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = (int)(256))]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
             public String desc;                      //< 枚举条目描述
         };
 
@@ -373,7 +373,7 @@ namespace ObvaRix.Net
             /// items always holds 64 slots; only the first itemCount of them carry valid entries.
             /// </summary>
             public uint itemCount;                       //< 条目可选项个数
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)(64))]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
             public SCI_NODE_VAL_ENUM_ITEM[] items;       //< 条目可选项列表
         };
 
