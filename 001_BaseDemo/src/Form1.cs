@@ -96,82 +96,82 @@ namespace BaseDemo
 
             switch (nErrorNum)
             {
-                case 0: strErrorInfo += " Success."; break;
-                case 100100001: strErrorInfo += " Incorrect initialization object."; break;
-                case 100100002: strErrorInfo += " Parameter is invalid."; break;
-                case 100100003: strErrorInfo += " SDK version mismatch."; break;
-                case 100100004: strErrorInfo += " Unknow error."; break;
-                case 100100006: strErrorInfo += " Function or interface call conflict."; break;
-                case 100100005: strErrorInfo += " Failed to search camera."; break;
-                case 100100007: strErrorInfo += " Failed to modify camera ip address."; break;
-                case 100100008: strErrorInfo += " Failed to modify persistent camera ip address."; break;
-                case 100100009: strErrorInfo += " Failed to create a camera object."; break;
-                case 100100010: strErrorInfo += " Camera operation exception."; break;
-                case 100100011: strErrorInfo += " Cannot to find camera."; break;
-                case 100100012: strErrorInfo += " Camera is offline."; break;
-                case 100100013: strErrorInfo += " Failed to open camera."; break;
-                case 100100014: strErrorInfo += " Camera mismatch witch ACQ."; break;
-                case 100100015: strErrorInfo += " Camera does not support."; break;
-                case 100100016: strErrorInfo += " Camera isn't open."; break;
-                case 100100017: strErrorInfo += " Camera allready open."; break;
-                case 100100018: strErrorInfo += " Camera occupied by another device."; break;
-                case 100100019: strErrorInfo += " The camera was removed."; break;
-                case 100100020: strErrorInfo += " Failed to start grab."; break;
-                case 100100021: strErrorInfo += " Camera isn't grabbing."; break;
-                case 100100022: strErrorInfo += " Camera is grabbing."; break;
-                case 100100023: strErrorInfo += " Camera grab failed."; break;
-                case 100100024: strErrorInfo += " Grab image timeout."; break;
-                case 100100025: strErrorInfo += " Wait for trigger failed."; break;
-                case 100100026: strErrorInfo += " Failed to set software trigger."; break;
-                case 100100027: strErrorInfo += " Camera grab image exception."; break;
-                case 100100028: strErrorInfo += " Capture interrupted."; break;
-                case 100100029: strErrorInfo += " Insufficient buffer for capture."; break;
-                case 100100030: strErrorInfo += " Failed to set parameter value."; break;
-                case 100100031: strErrorInfo += " Failed to Get parameter value."; break;
-                case 100100032: strErrorInfo += " Failed to send command."; break;
-                case 100100033: strErrorInfo += " Get ACK failed, maybe result of wrong IP."; break;
-                case 100100034: strErrorInfo += " Open camera configuration file error."; break;
-                case 100100040: strErrorInfo += " XML type error."; break;
-                case 100100041: strErrorInfo += " Node name is invalid."; break;
-                case 100100042: strErrorInfo += " Node is forbidden to read."; break;
-                case 100100043: strErrorInfo += " Node is forbidden to write."; break;
-                case 100100044: strErrorInfo += " Node type is invalid."; break;
-                case 100100045: strErrorInfo += " Node type is unmatched."; break;
-                case 100100046: strErrorInfo += " The value of node is wrong."; break;
-                case 100100047: strErrorInfo += " Failed to access the node map."; break;
-                case 100100048: strErrorInfo += " Failed to get root node."; break;
-                case 100100049: strErrorInfo += " Failed to traverse nodes."; break;
-                case 100100050: strErrorInfo += " Image data is invalid."; break;
-                case 100100051: strErrorInfo += " Failed to create image file."; break;
-                case 100100052: strErrorInfo += " Image type does not support."; break;
-                case 100100053: strErrorInfo += " Grab Image not complete."; break;
-                case 100100054: strErrorInfo += " Failed to convert to image."; break;
-                case 100100055: strErrorInfo += " Image format is wrong."; break;
-                case 100100056: strErrorInfo += " Failed to get image properties (e.g., width, height)."; break;
-                case 100100057: strErrorInfo += " Image data out of bounds."; break;
-                case 100100060: strErrorInfo += " Chunk data is empty."; break;
-                case 100100061: strErrorInfo += " Chunk data length is abnormal."; break;
-                case 100100062: strErrorInfo += " Chunk parsing exception."; break;
-                case 100100070: strErrorInfo += " Memory allocation failed."; break;
-                case 100100071: strErrorInfo += " Failed to append buffer."; break;
-                case 100100072: strErrorInfo += " System resource exhausted."; break;
-                case 100100073: strErrorInfo += " Insufficient memory length at the target address."; break;
-                case 100120001: strErrorInfo += " Failed to get CTI object."; break;
-                case 100120002: strErrorInfo += " Failed to get any port (card port, data stream port, or device port) is null."; break;
-                case 100120003: strErrorInfo += " Failed to get IF port."; break;
-                case 100120004: strErrorInfo += " Failed to get device port."; break;
-                case 100120005: strErrorInfo += " Failed to get device data stream port."; break;
-                case 100120006: strErrorInfo += " Failed to get device data stream."; break;
-                case 100120007: strErrorInfo += " Device data stream count is zero."; break;
-                case 100120008: strErrorInfo += " Failed to get device data stream ID."; break;
-                case 100120009: strErrorInfo += " Failed to open data stream."; break;
-                case 100120010: strErrorInfo += " Device nodemap is null."; break;
-                case 100120011: strErrorInfo += " Invalid payload size."; break;
-                case 100120012: strErrorInfo += " Failed to register image event."; break;
-                case 100120013: strErrorInfo += " CTI error."; break;
-                case 100120014: strErrorInfo += " DS error."; break;
-                case 100120015: strErrorInfo += " GenTL Event error."; break;
-                case 100120016: strErrorInfo += " Buf error."; break;
+                case SciCam.OBVARIX_OK: strErrorInfo += " Success."; break;
+                case SciCam.SCI_ERR_CAMERA_INCORRECT_INIT_OBJECT: strErrorInfo += " Incorrect initialization object."; break;
+                case SciCam.SCI_ERR_CAMERA_PARAM_INVALID: strErrorInfo += " Parameter is invalid."; break;
+                case SciCam.SCI_ERR_CAMERA_SDK_VERSION_MISMATCH: strErrorInfo += " SDK version mismatch."; break;
+                case SciCam.SCI_ERR_CAMERA_UNKNOW: strErrorInfo += " Unknow error."; break;
+                case SciCam.SCI_ERR_CAMERA_FUNCTION_CONFLICT: strErrorInfo += " Function or interface call conflict."; break;
+                case SciCam.SCI_ERR_CAMERA_ENUM_DEVICES_FAILED: strErrorInfo += " Failed to search camera."; break;
+                case SciCam.SCI_ERR_CAMERA_MODIFY_IP_ADDRESS_FAILED: strErrorInfo += " Failed to modify camera ip address."; break;
+                case SciCam.SCI_ERR_CAMERA_SET_PERSISTENT_IP_FAILED: strErrorInfo += " Failed to modify persistent camera ip address."; break;
+                case SciCam.SCI_ERR_CAMERA_CREATE_FAILED: strErrorInfo += " Failed to create a camera object."; break;
+                case SciCam.SCI_ERR_CAMERA_EXCEPTION: strErrorInfo += " Camera operation exception."; break;
+                case SciCam.SCI_ERR_CAMERA_NOT_FOUND: strErrorInfo += " Cannot to find camera."; break;
+                case SciCam.SCI_ERR_CAMERA_OFFLINE: strErrorInfo += " Camera is offline."; break;
+                case SciCam.SCI_ERR_CAMERA_OPEN_FAILED: strErrorInfo += " Failed to open camera."; break;
+                case SciCam.SCI_ERR_CAMERA_NOT_MISMATCHACQ: strErrorInfo += " Camera mismatch witch ACQ."; break;
+                case SciCam.SCI_ERR_CAMERA_NOT_SUPPORT: strErrorInfo += " Camera does not support."; break;
+                case SciCam.SCI_ERR_CAMERA_NOT_OPEN: strErrorInfo += " Camera isn't open."; break;
+                case SciCam.SCI_ERR_CAMERA_ALLREADY_OPEN: strErrorInfo += " Camera allready open."; break;
+                case SciCam.SCI_ERR_CAMERA_OCCUPANCY: strErrorInfo += " Camera occupied by another device."; break;
+                case SciCam.SCI_ERR_CAMERA_ROMOVED: strErrorInfo += " The camera was removed."; break;
+                case SciCam.SCI_ERR_CAMERA_START_GRAB_FAILED: strErrorInfo += " Failed to start grab."; break;
+                case SciCam.SCI_ERR_CAMERA_NOT_GRABBING: strErrorInfo += " Camera isn't grabbing."; break;
+                case SciCam.SCI_ERR_CAMERA_ALREADY_GRABBING: strErrorInfo += " Camera is grabbing."; break;
+                case SciCam.SCI_ERR_CAMERA_GRAB_FAILED: strErrorInfo += " Camera grab failed."; break;
+                case SciCam.SCI_ERR_CAMERA_GRAB_TIMEOUT: strErrorInfo += " Grab image timeout."; break;
+                case SciCam.SCI_ERR_CAMERA_TRIGGER_WAIT_FAILED: strErrorInfo += " Wait for trigger failed."; break;
+                case SciCam.SCI_ERR_CAMERA_SOFTWARE_TRIGGER_FAILED: strErrorInfo += " Failed to set software trigger."; break;
+                case SciCam.SCI_ERR_CAMERA_GRAB_EXCEPTION: strErrorInfo += " Camera grab image exception."; break;
+                case SciCam.SCI_ERR_CAMERA_GRAB_INTERRUPTED: strErrorInfo += " Capture interrupted."; break;
+                case SciCam.SCI_ERR_CAMERA_GRAB_INSUFFICIENT_BUFFER: strErrorInfo += " Insufficient buffer for capture."; break;
+                case SciCam.SCI_ERR_CAMERA_SET_VALUE_FAILED: strErrorInfo += " Failed to set parameter value."; break;
+                case SciCam.SCI_ERR_CAMERA_GET_VALUE_FAILED: strErrorInfo += " Failed to Get parameter value."; break;
+                case SciCam.SCI_ERR_CAMERA_SEND_CMD_FAILED: strErrorInfo += " Failed to send command."; break;
+                case SciCam.SCI_ERR_CAMERA_WRONG_ACK: strErrorInfo += " Get ACK failed, maybe result of wrong IP."; break;
+                case SciCam.SCI_ERR_CAMERA_FILE_OPEN_FAILED: strErrorInfo += " Open camera configuration file error."; break;
+                case SciCam.SCI_ERR_CAMERA_NODE_XML_TYPE: strErrorInfo += " XML type error."; break;
+                case SciCam.SCI_ERR_CAMERA_NODE_NAME_INVALID: strErrorInfo += " Node name is invalid."; break;
+                case SciCam.SCI_ERR_CAMERA_NODE_READ_FORBIDDEN: strErrorInfo += " Node is forbidden to read."; break;
+                case SciCam.SCI_ERR_CAMERA_NODE_WRITE_FORBIDDEN: strErrorInfo += " Node is forbidden to write."; break;
+                case SciCam.SCI_ERR_CAMERA_NODE_TYPE_INVALID: strErrorInfo += " Node type is invalid."; break;
+                case SciCam.SCI_ERR_CAMERA_NODE_TYPE_UNMATCH: strErrorInfo += " Node type is unmatched."; break;
+                case SciCam.SCI_ERR_CAMERA_NODE_VALUE: strErrorInfo += " The value of node is wrong."; break;
+                case SciCam.SCI_ERR_CAMERA_NODE_MAP_INVALID: strErrorInfo += " Failed to access the node map."; break;
+                case SciCam.SCI_ERR_CAMERA_NODE_GET_ROOT_NODE_FAILED: strErrorInfo += " Failed to get root node."; break;
+                case SciCam.SCI_ERR_CAMERA_NODE_TRAVERSE: strErrorInfo += " Failed to traverse nodes."; break;
+                case SciCam.SCI_ERR_CAMERA_IMAGE_INVALID: strErrorInfo += " Image data is invalid."; break;
+                case SciCam.SCI_ERR_CAMERA_IMAGE_CREATE_FAILED: strErrorInfo += " Failed to create image file."; break;
+                case SciCam.SCI_ERR_CAMERA_IMAGE_TYPE_NOT_SUPPORT: strErrorInfo += " Image type does not support."; break;
+                case SciCam.SCI_ERR_CAMERA_IMAGE_NOT_COMPLETE: strErrorInfo += " Grab Image not complete."; break;
+                case SciCam.SCI_ERR_CAMERA_IMAGE_DATACONVERT_FAILED: strErrorInfo += " Failed to convert to image."; break;
+                case SciCam.SCI_ERR_CAMERA_IMAGE_FORMAT: strErrorInfo += " Image format is wrong."; break;
+                case SciCam.SCI_ERR_CAMERA_IMAGE_GET_PROPERTY: strErrorInfo += " Failed to get image properties (e.g., width, height)."; break;
+                case SciCam.SCI_ERR_CAMERA_IMAGE_OUT_OF_BOUNDS: strErrorInfo += " Image data out of bounds."; break;
+                case SciCam.SCI_ERR_CAMERA_CHUNKDATA_EMPTY: strErrorInfo += " Chunk data is empty."; break;
+                case SciCam.SCI_ERR_CAMERA_CHUNKDATA_LENGTH: strErrorInfo += " Chunk data length is abnormal."; break;
+                case SciCam.SCI_ERR_CAMERA_CHUNKDATA_PARSING_EXCEPTION: strErrorInfo += " Chunk parsing exception."; break;
+                case SciCam.SCI_ERR_CAMERA_MEMORY_ALLOCATION_FAILED: strErrorInfo += " Memory allocation failed."; break;
+                case SciCam.SCI_ERR_CAMERA_APPEND_BUFFER_FAILED: strErrorInfo += " Failed to append buffer."; break;
+                case SciCam.SCI_ERR_CAMERA_SYSTEM_RESOURCE_EXHAUSTED: strErrorInfo += " System resource exhausted."; break;
+                case SciCam.SCI_ERR_CAMERA_INSUFFICIENT_MEMORY_LENGTH: strErrorInfo += " Insufficient memory length at the target address."; break;
+                case SciCam.SCI_ERR_CAMERA_GET_CTI_OBJECT_NULL: strErrorInfo += " Failed to get CTI object."; break;
+                case SciCam.SCI_ERR_CAMERA_GET_ANY_PORT_FAILED: strErrorInfo += " Failed to get any port (card port, data stream port, or device port) is null."; break;
+                case SciCam.SCI_ERR_CAMERA_GET_IF_PORT_FAILED: strErrorInfo += " Failed to get IF port."; break;
+                case SciCam.SCI_ERR_CAMERA_GET_DEVICE_PORT_FAILED: strErrorInfo += " Failed to get device port."; break;
+                case SciCam.SCI_ERR_CAMERA_GET_DEVICE_DATA_STREAM_PORT_FAILED: strErrorInfo += " Failed to get device data stream port."; break;
+                case SciCam.SCI_ERR_CAMERA_GET_DEVICE_DATA_STREAM_FAILED: strErrorInfo += " Failed to get device data stream."; break;
+                case SciCam.SCI_ERR_CAMERA_GET_DEVICE_DATA_STREAM_COUNT_ZERO: strErrorInfo += " Device data stream count is zero."; break;
+                case SciCam.SCI_ERR_CAMERA_GET_DATA_STREAM_ID_FAILED: strErrorInfo += " Failed to get device data stream ID."; break;
+                case SciCam.SCI_ERR_CAMERA_OPEN_DATA_STREAM_FAILED: strErrorInfo += " Failed to open data stream."; break;
+                case SciCam.SCI_ERR_CAMERA_NODEMAP_NULL: strErrorInfo += " Device nodemap is null."; break;
+                case SciCam.SCI_ERR_CAMERA_PAYLOAD_SIZE_INVALID: strErrorInfo += " Invalid payload size."; break;
+                case SciCam.SCI_ERR_CAMERA_REGISTER_IMAGE_EVENT_FAILED: strErrorInfo += " Failed to register image event."; break;
+                case SciCam.SCI_ERR_CAMERA_CTI: strErrorInfo += " CTI error."; break;
+                case SciCam.SCI_ERR_CAMERA_DS: strErrorInfo += " DS error."; break;
+                case SciCam.SCI_ERR_CAMERA_GEN_TL_EVENT: strErrorInfo += " GenTL Event error."; break;
+                case SciCam.SCI_ERR_CAMERA_BUF: strErrorInfo += " Buf error."; break;
                 default: break;
             }
             System.Windows.Forms.MessageBox.Show(strErrorInfo, "BaseDemo");
@@ -947,19 +947,19 @@ namespace BaseDemo
             Int64  size = 0;
 
             // monochromatic formats are converted to 8 bit gray
-            if ((((ulong)emPixelType == 0x01010037) ||
-                ((ulong)emPixelType == 0x01020038) ||
-                ((ulong)emPixelType == 0x01040039) ||
-                ((ulong)emPixelType == 0x01080002) ||
-                ((ulong)emPixelType == 0x01080001) ||
-                ((ulong)emPixelType == 0x01100003) ||
-                ((ulong)emPixelType == 0x010A0046) ||
-                ((ulong)emPixelType == 0x01100005) ||
-                ((ulong)emPixelType == 0x010C0047) ||
-                ((ulong)emPixelType == 0x01100025) ||
-                ((ulong)emPixelType == 0x01100007) ||
-                ((ulong)emPixelType == 0x010C0004) ||
-                ((ulong)emPixelType == 0x010C0006)) || ((uint)emPixelType == 0x010E0104))
+            if (((emPixelType == SciCam.SciCamPixelType.Mono1p) ||
+                (emPixelType == SciCam.SciCamPixelType.Mono2p) ||
+                (emPixelType == SciCam.SciCamPixelType.Mono4p) ||
+                (emPixelType == SciCam.SciCamPixelType.Mono8s) ||
+                (emPixelType == SciCam.SciCamPixelType.Mono8) ||
+                (emPixelType == SciCam.SciCamPixelType.Mono10) ||
+                (emPixelType == SciCam.SciCamPixelType.Mono10p) ||
+                (emPixelType == SciCam.SciCamPixelType.Mono12) ||
+                (emPixelType == SciCam.SciCamPixelType.Mono12p) ||
+                (emPixelType == SciCam.SciCamPixelType.Mono14) ||
+                (emPixelType == SciCam.SciCamPixelType.Mono16) ||
+                (emPixelType == SciCam.SciCamPixelType.Mono10Packed) ||
+                (emPixelType == SciCam.SciCamPixelType.Mono12Packed)) || (emPixelType == SciCam.SciCamPixelType.Mono14p))
             
             {
                 //20170602 just get size
