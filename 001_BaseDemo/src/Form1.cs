@@ -1099,19 +1099,19 @@ namespace BaseDemo
 
 
         #region UI event handler
-        private void button1_Click(object sender, EventArgs e)
+        private void button_search_Click(object sender, EventArgs e)
         {
             button_search.Enabled = false;
             DiscoveryDevices();
             button_search.Enabled = true;
         }
 
-        private void button2_Click(object sender, EventArgs e)
+        private void button_open_Click(object sender, EventArgs e)
         {
             OpenDevice();
         }
 
-        private void button3_Click(object sender, EventArgs e)
+        private void button_close_Click(object sender, EventArgs e)
         {
             CloseDevice();
         }
@@ -1121,7 +1121,7 @@ namespace BaseDemo
         /// at Checked, so it writes TriggerMode Off on every change of this button. Clearing the
         /// software-trigger box also disables Execute.
         /// </summary>
-        private void radioButton1_CheckedChanged(object sender, EventArgs e)
+        private void radioButton_continusMode_CheckedChanged(object sender, EventArgs e)
         {
             checkBox_softwareTrigger.Checked = false;             //no must
             UInt32 nErrorNum = m_currentDev.SetEnumValueByString("TriggerMode", "Off");
@@ -1135,7 +1135,7 @@ namespace BaseDemo
         /// Also runs on both setting and clearing. Checking the software-trigger box runs that
         /// box's handler, which selects TriggerSource Software.
         /// </summary>
-        private void radioButton2_CheckedChanged(object sender, EventArgs e)
+        private void radioButton_triggerMode_CheckedChanged(object sender, EventArgs e)
         {
             checkBox_softwareTrigger.Checked = true;              //no must
             UInt32 nErrorNum = m_currentDev.SetEnumValueByString("TriggerMode", "On");
@@ -1145,17 +1145,17 @@ namespace BaseDemo
             }
         }
 
-        private void button4_Click(object sender, EventArgs e)
+        private void button_startGrabbing_Click(object sender, EventArgs e)
         {
             StartGrabbing();
         }
 
-        private void button5_Click(object sender, EventArgs e)
+        private void button_stopGrabbing_Click(object sender, EventArgs e)
         {
             StopGrabbing();
         }
 
-        private void checkBox1_CheckedChanged(object sender, EventArgs e)
+        private void checkBox_softwareTrigger_CheckedChanged(object sender, EventArgs e)
         {
             // Only checking writes to the camera; unchecking leaves TriggerSource as it is. If the
             // write fails, the box is cleared again, which re-enters this handler with Checked
@@ -1173,7 +1173,7 @@ namespace BaseDemo
             RefreshWindow();
         }
 
-        private void button6_Click(object sender, EventArgs e)
+        private void button_execute_Click(object sender, EventArgs e)
         {
             // TriggerSoftware is a command node; each execution issues one software trigger, and
             // the grab thread handles the resulting frame like any other.
@@ -1184,7 +1184,7 @@ namespace BaseDemo
             }
         }
 
-        private void button7_Click(object sender, EventArgs e)
+        private void button_saveBMP_Click(object sender, EventArgs e)
         {
             // Only records the request; the grab thread writes the file on the next converted
             // frame.
@@ -1193,33 +1193,33 @@ namespace BaseDemo
             mutex.ReleaseMutex();
         }
 
-        private void button8_Click(object sender, EventArgs e)
+        private void button_saveJPG_Click(object sender, EventArgs e)
         {
             mutex.WaitOne();
             m_imageSaveType = ImageSaveType.Type_JPG;
             mutex.ReleaseMutex();
         }
 
-        private void button9_Click(object sender, EventArgs e)
+        private void button_saveTIFF_Click(object sender, EventArgs e)
         {
             mutex.WaitOne();
             m_imageSaveType = ImageSaveType.Type_TIFF;
             mutex.ReleaseMutex();
         }
 
-        private void button10_Click(object sender, EventArgs e)
+        private void button_savePNG_Click(object sender, EventArgs e)
         {
             mutex.WaitOne();
             m_imageSaveType = ImageSaveType.Type_PNG;
             mutex.ReleaseMutex();
         }
 
-        private void button11_Click(object sender, EventArgs e)
+        private void button_getParameter_Click(object sender, EventArgs e)
         {
             GetParameter();
         }
 
-        private void button12_Click(object sender, EventArgs e)
+        private void button_setParameter_Click(object sender, EventArgs e)
         {
             SetParameter();
         }
