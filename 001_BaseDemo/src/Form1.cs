@@ -547,13 +547,10 @@ namespace BaseDemo
             }
         }
 
-        //ip4tos
-        private string i4tos(UInt32 ip)
+        //IPv4 address to string
+        private string IpToString(UInt32 ip)
         {
-            string strIp;
-            IPAddress ipAdress = new IPAddress(ip);
-            strIp = ipAdress.ToString();
-            return strIp;
+            return new IPAddress(ip).ToString();
         }
 
         //discovery devices
@@ -599,7 +596,7 @@ namespace BaseDemo
                     stGEinfo = (SciCam.SCI_DEVICE_GIGE_INFO)SciCam.ByteToStruct(stDevInfo.info.gigeInfo, typeof(SciCam.SCI_DEVICE_GIGE_INFO));
                     string strModelName = stGEinfo.modelName;
                     string strSerialNumber = stGEinfo.serialNumber;
-                    string strIP = i4tos((UInt32)stGEinfo.ip);
+                    string strIP = IpToString(stGEinfo.ip);
                     string str = string.Format("[{0}] GigE: {1}({2})----[{3}]",i, strModelName, strSerialNumber, strIP);
                     //insert into comboBox
                     comboBox_devList.Items.Add(str);
@@ -754,14 +751,14 @@ namespace BaseDemo
         /// ID. For example, a 1280x1024 frame with ID 57 saved as BMP becomes
         /// "Image_W1280_H1024_fID57.bmp".
         /// </summary>
-        private UInt32 SaveImage(IntPtr imgData, UInt64 imgWidth, UInt64 imgHeight, UInt64 framID, SciCam.SciCamPixelType imgType)
+        private UInt32 SaveImage(IntPtr imgData, UInt64 imgWidth, UInt64 imgHeight, UInt64 frameID, SciCam.SciCamPixelType imgType)
         {
             UInt32 nErrorNum = 0;
             string strFileName;
             mutex.WaitOne();
             if (ImageSaveType.Type_BMP == m_imageSaveType)
             {
-                strFileName = string.Format("Image_W{0}_H{1}_fID{2}.bmp", imgWidth, imgHeight, framID);
+                strFileName = string.Format("Image_W{0}_H{1}_fID{2}.bmp", imgWidth, imgHeight, frameID);
                 nErrorNum = SciCam.PayloadSaveImage(strFileName, imgType, imgData, (Int64)imgWidth, (Int64)imgHeight);
                 if (0 != nErrorNum)
                 {
@@ -770,7 +767,7 @@ namespace BaseDemo
             }
             else if (ImageSaveType.Type_JPG == m_imageSaveType)
             {
-                strFileName = string.Format("Image_W{0}_H{1}_fID{2}.jpg", imgWidth, imgHeight, framID);
+                strFileName = string.Format("Image_W{0}_H{1}_fID{2}.jpg", imgWidth, imgHeight, frameID);
                 nErrorNum = SciCam.PayloadSaveImage(strFileName, imgType, imgData, (Int64)imgWidth, (Int64)imgHeight);
                 if (0 != nErrorNum)
                 {
@@ -779,7 +776,7 @@ namespace BaseDemo
             }
             else if (ImageSaveType.Type_TIFF == m_imageSaveType)
             {
-                strFileName = string.Format("Image_W{0}_H{1}_fID{2}.tiff", imgWidth, imgHeight, framID);
+                strFileName = string.Format("Image_W{0}_H{1}_fID{2}.tiff", imgWidth, imgHeight, frameID);
                 nErrorNum = SciCam.PayloadSaveImage(strFileName, imgType, imgData, (Int64)imgWidth, (Int64)imgHeight);
                 if (0 != nErrorNum)
                 {
@@ -788,7 +785,7 @@ namespace BaseDemo
             }
             else if (ImageSaveType.Type_PNG == m_imageSaveType)
             {
-                strFileName = string.Format("Image_W{0}_H{1}_fID{2}.png", imgWidth, imgHeight, framID);
+                strFileName = string.Format("Image_W{0}_H{1}_fID{2}.png", imgWidth, imgHeight, frameID);
                 nErrorNum = SciCam.PayloadSaveImage(strFileName, imgType, imgData, (Int64)imgWidth, (Int64)imgHeight);
                 if (0 != nErrorNum)
                 {
@@ -924,12 +921,12 @@ namespace BaseDemo
             }
 
             bool bComplete = attr.isComplete;
-            SciCam.SciCamPayloadMode emCpMode = attr.payloadMode;
+            SciCam.SciCamPayloadMode emPayloadMode = attr.payloadMode;
             SciCam.SciCamPixelType emPixelType = attr.imgAttr.pixelType;
             UInt64 nWidth = attr.imgAttr.width;
             UInt64 nHeight = attr.imgAttr.height;
             UInt64 nFrameID = attr.frameID;
-            if ((!bComplete) || (SciCam.SciCamPayloadMode.SciCam_PayloadMode_2D != emCpMode))
+            if ((!bComplete) || (SciCam.SciCamPayloadMode.SciCam_PayloadMode_2D != emPayloadMode))
             {
                 return -1;   //有效判断
             }
@@ -984,20 +981,20 @@ namespace BaseDemo
                             Marshal.Copy(dstBuf, buffer, 0, (int)size);
                             //display
                             //Handle the picture to be displayed in the picture box
-                            System.Drawing.Bitmap m_Bitmap = new System.Drawing.Bitmap((int)nWidth, (int)nHeight, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+                            System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap((int)nWidth, (int)nHeight, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
                             System.Drawing.Imaging.BitmapData bmpData =
-                            m_Bitmap.LockBits(new System.Drawing.Rectangle(0, 0, (int)nWidth, (int)nHeight), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+                            bitmap.LockBits(new System.Drawing.Rectangle(0, 0, (int)nWidth, (int)nHeight), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
                                                                                                                                         //source, destination, pointer and length of the mixture
                             System.Runtime.InteropServices.Marshal.Copy(buffer, 0, bmpData.Scan0, (int)size);
-                            m_Bitmap.UnlockBits(bmpData);
+                            bitmap.UnlockBits(bmpData);
 
-                            System.Drawing.Imaging.ColorPalette palette = m_Bitmap.Palette;                                                                     //Grayscale.
+                            System.Drawing.Imaging.ColorPalette palette = bitmap.Palette;                                                                     //Grayscale.
                             for (int i = 0; i < 256; i++)                                                                                               //for new created 256 pallette ，index in 0a--ff
                             {
                                 palette.Entries[i] = Color.FromArgb(i, i, i);
                             }
-                            m_Bitmap.Palette = palette;
-                            m_Bitmap.Dispose();
+                            bitmap.Palette = palette;
+                            bitmap.Dispose();
 
                             VisionProDisplay((uint)nHeight, (uint)nWidth, dstBuf, SciCam.SciCamPixelType.Mono8);
                             SaveImage(dstBuf, nWidth, nHeight, nFrameID, SciCam.SciCamPixelType.Mono8);
@@ -1032,31 +1029,30 @@ namespace BaseDemo
                                                       SciCam.SciCamPixelType.RGB8, dstBuf, ref size, true);
                         if (0 == nRet)
                         {
-                            IntPtr pImageBuf_P = IntPtr.Zero;
+                            IntPtr pPlanarBuf = IntPtr.Zero;
                             byte[] bData = new byte[nWidth * nHeight * 3];
                             unsafe  //The function of this block is to convert from pack format to PLANAR format that is suitable for VisionPro display
                             {
                                 byte* pRgbBuf = (byte*)dstBuf;
                                 // Rows of the planar copy are nWidth bytes long, as VisionProDisplay
                                 // reads them.
-                                uint nWidthEx = (uint)nWidth;
                                 for (int i = 0; i < (int)nHeight; i++)
                                 {
                                     for (int j = 0; j < (int)nWidth; j++)
                                     {
                                         // Bytes 0, 1 and 2 of each packed pixel go to planes 1, 2
                                         // and 3, each nWidth*nHeight bytes long.
-                                        bData[i * nWidthEx + j] = pRgbBuf[i * (int)nWidth * 3 + j * 3];
-                                        bData[(int)nWidth * (int)nHeight + i * nWidthEx + j] = pRgbBuf[i * (int)nWidth * 3 + j * 3 + 1];
-                                        bData[(int)nWidth * (int)nHeight * 2 + i * nWidthEx + j] = pRgbBuf[i * (int)nWidth * 3 + j * 3 + 2];
+                                        bData[i * (int)nWidth + j] = pRgbBuf[i * (int)nWidth * 3 + j * 3];
+                                        bData[(int)nWidth * (int)nHeight + i * (int)nWidth + j] = pRgbBuf[i * (int)nWidth * 3 + j * 3 + 1];
+                                        bData[(int)nWidth * (int)nHeight * 2 + i * (int)nWidth + j] = pRgbBuf[i * (int)nWidth * 3 + j * 3 + 2];
                                     }
                                 }
                                 //copy data 
-                                pImageBuf_P = System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(bData, 0);
+                                pPlanarBuf = System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(bData, 0);
                             }
 
                             //display
-                            VisionProDisplay((uint)nHeight, (uint)nWidth, pImageBuf_P, SciCam.SciCamPixelType.RGB8);
+                            VisionProDisplay((uint)nHeight, (uint)nWidth, pPlanarBuf, SciCam.SciCamPixelType.RGB8);
                             // Saving uses the packed buffer, not the planar copy, and labels it
                             // RGB8 to match.
                             SaveImage(dstBuf, nWidth, nHeight, nFrameID, SciCam.SciCamPixelType.RGB8);
@@ -1089,7 +1085,7 @@ namespace BaseDemo
                 nErrorNum = m_currentDev.Grab(ref payload);
                 if (0 == nErrorNum)
                 {
-                    int nRet = GetConvertedInfo(payload);
+                    GetConvertedInfo(payload);
                     nErrorNum = m_currentDev.FreePayload(payload);
                 }
             }
