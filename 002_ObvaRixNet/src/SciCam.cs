@@ -87,7 +87,7 @@ namespace ObvaRix.Net
         public const uint SCI_ERR_CAMERA_GEN_TL_EVENT = 100120015;
         public const uint SCI_ERR_CAMERA_BUF = 100120016;
 
-        /* 设备传输的take类型 */
+        /* 设备传输层类型 */
         public enum SciCamTLType : int
         {
             /// <summary>
@@ -1919,7 +1919,7 @@ namespace ObvaRix.Net
                     {
                         // This is the size query only; IntPtr.Zero as the destination means no
                         // pixels are written.
-                        u32Ret = ObvaRix.Net.SciCam.PayloadConvertImage(ref pAttr.imgAttr, pImage, SciCamPixelType.Mono8, IntPtr.Zero, ref dstSize, true);
+                        u32Ret = PayloadConvertImage(ref pAttr.imgAttr, pImage, SciCamPixelType.Mono8, IntPtr.Zero, ref dstSize, true);
                         if (OBVARIX_OK != u32Ret)
                         {
                             break;
@@ -1929,7 +1929,7 @@ namespace ObvaRix.Net
                         IntPtr pDstData = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)dstSize);
                         try
                         {
-                            u32Ret = ObvaRix.Net.SciCam.PayloadConvertImage(ref pAttr.imgAttr, pImage, SciCamPixelType.Mono8, pDstData, ref dstSize, true);
+                            u32Ret = PayloadConvertImage(ref pAttr.imgAttr, pImage, SciCamPixelType.Mono8, pDstData, ref dstSize, true);
                             if (OBVARIX_OK == u32Ret)
                             {
                                 byte[] bgRaw = new byte[dstSize];
@@ -1975,7 +1975,7 @@ namespace ObvaRix.Net
                     {
                         // This is the size query, as in the mono branch; for RGB8 output it
                         // reports about width × height × 3 bytes.
-                        u32Ret = ObvaRix.Net.SciCam.PayloadConvertImage(ref pAttr.imgAttr, pImage, SciCamPixelType.RGB8, IntPtr.Zero, ref dstSize, true);
+                        u32Ret = PayloadConvertImage(ref pAttr.imgAttr, pImage, SciCamPixelType.RGB8, IntPtr.Zero, ref dstSize, true);
                         if (OBVARIX_OK != u32Ret)
                         {
                             break;
@@ -1984,7 +1984,7 @@ namespace ObvaRix.Net
                         IntPtr pDstData = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)dstSize);
                         try
                         {
-                            u32Ret = ObvaRix.Net.SciCam.PayloadConvertImage(ref pAttr.imgAttr, pImage, SciCamPixelType.RGB8, pDstData, ref dstSize, true);
+                            u32Ret = PayloadConvertImage(ref pAttr.imgAttr, pImage, SciCamPixelType.RGB8, pDstData, ref dstSize, true);
                             if (OBVARIX_OK == u32Ret)
                             {
                                 byte[] bgRaw = new byte[dstSize];
